@@ -13,6 +13,7 @@ public static class Program
 {
     public static void Main(string[] args)
     {
+        int raceType = int.Parse(args[0]);
         speedtest script = null;
         for (int i = 1; i + 1 < args.Length; i += 2)
         {
@@ -26,7 +27,7 @@ public static class Program
             script.RaiseTick();
             if (i == 1)
             {
-                for (int z = 0; z < int.Parse(args[0]); z++)
+                for (int z = 0; z < raceType; z++)
                 {
                     script.PressKey(Keys.Z);
                 }

@@ -90,6 +90,12 @@ public class SpeedtestTests
         script.PressKey(Keys.U);
         script.RaiseTick();
         Assert.Equal("stop car ...", Text(0));
+
+        // on foot U does nothing
+        Game.Player.Character.CurrentVehicle = null;
+        script.PressKey(Keys.U);
+        script.RaiseTick();
+        Assert.Equal("stop car ...", Text(0));
     }
 
     [Fact]

@@ -133,7 +133,7 @@ public class speedtest : Script
 
     private void onKeyUp(object sender, KeyEventArgs e)
     {
-        if (e.KeyCode == Keys.U)
+        if (e.KeyCode == Keys.U && Game.Player.Character.IsInVehicle())
         {
             ped = Game.Player.Character;
             vehicle = Game.Player.Character.CurrentVehicle;
@@ -650,6 +650,7 @@ public class speedtest : Script
 
             string the_output = best_r_s + "." + best_r_ms.ToString("000") + "\t" + Math.Round(tmp_v) + "\t" + Math.Floor(dist_r) + "\t" + g_max + "\t" + auto[0];
 
+            Directory.CreateDirectory(Path.GetDirectoryName(string_path));
             using (StreamWriter writer = new StreamWriter(string_path, true))
             {
                 writer.WriteLine(the_output);

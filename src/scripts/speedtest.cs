@@ -392,9 +392,8 @@ public class speedtest : Script
             double f = m - n;
             double i = o - p;
             double k = Math.Sqrt(f * f + i * i);
-            double h = k;
             double j = q - r;
-            double l = Math.Sqrt(h * h + j * j);
+            double l = Math.Sqrt(k * k + j * j);
 
             punkt_a = vehicle.Position;
 
@@ -466,7 +465,7 @@ public class speedtest : Script
 
             if (g_max < tmp_g) { g_max = tmp_g; }
 
-            the_txt50 = tmp_g.ToString() ?? "";
+            the_txt50 = tmp_g.ToString();
 
             g_v_1 = Game.Player.Character.CurrentVehicle.Speed;
             g_time = DateTime.Now + TimeSpan.FromMilliseconds(100);
@@ -672,26 +671,16 @@ public class speedtest : Script
         float t5_x = 0.17f;
         float t60_x = 0.5f;
 
-        int add_x = 0;
-        int add_y = 0;
+        int add_x = 50;
+        int add_y = 5;
         int s = 155;
         int win_h = 150;
-        float c_with = 1f;
-        float c_with_1 = 1f;
-        float c_with_3 = 1f;
-        float c_with_4 = 1f;
-        float c_with_5 = 1f;
-        float c_with_6 = 1f;
-
-        c_with = 2f;
-        c_with_1 = 1.7f;
-        c_with_3 = 1.4f;
-        c_with_4 = 1.1f;
-        c_with_5 = 0.9f;
-        c_with_6 = 0.7f;
-
-        add_y = 5;
-        add_x = 50;
+        float c_with = 2f;
+        float c_with_1 = 1.7f;
+        float c_with_3 = 1.4f;
+        float c_with_4 = 1.1f;
+        float c_with_5 = 0.9f;
+        float c_with_6 = 0.7f;
 
         float n1 = 70;
 
@@ -711,7 +700,6 @@ public class speedtest : Script
 
         Color c2 = Color.FromArgb(120, 120, 120);
         Color c3 = Color.FromArgb(255, 255, 255);
-        Color c4 = Color.FromArgb(80, 80, 80);
 
         // main window
         new GTA.UIRectangle(new Point(main_x - 1, main_y - 1), new Size(main_w * 2 + 2, 152), Color.AliceBlue).Draw();

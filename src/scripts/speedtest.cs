@@ -13,8 +13,8 @@ public class speedtest : Script
     private DateTime g_time;
     private DateTime g_time_s;
     private float g_v_1;
-    private float best_r_ms;
-    private float best_r_s;
+    private float run_ms;
+    private float run_s;
 
     private Ped ped = Game.Player.Character;
     private Vehicle vehicle = Game.Player.Character.CurrentVehicle;
@@ -401,11 +401,11 @@ public class speedtest : Script
 
             var t = DateTime.Now.Subtract(run_start);
 
-            best_r_ms = t.Milliseconds;
-            best_r_s = t.Seconds;
+            run_ms = t.Milliseconds;
+            run_s = t.Seconds;
 
             the_txt01 = "... race ...";
-            the_txt02 = best_r_s + "." + best_r_ms.ToString("000") + " sec";
+            the_txt02 = run_s + "." + run_ms.ToString("000") + " sec";
             the_txt03 = Math.Floor(dist_r) + " m";
 
             if (tmp_v < vehicle.Speed * 3.6f)
@@ -417,9 +417,9 @@ public class speedtest : Script
 
             v_max_a[0] = tmp_v;
 
-            if (best_r_s < 41 && option >= 2)
+            if (run_s < 41 && option >= 2)
             {
-                int the_time = (int)Math.Floor(best_r_s * 10 + best_r_ms / 100);
+                int the_time = (int)Math.Floor(run_s * 10 + run_ms / 100);
 
                 if (p_d > 0 && dots[p_d - 1] == (int)Math.Floor(vehicle.Speed * 3.6f / 10))
                 {
@@ -435,9 +435,9 @@ public class speedtest : Script
                 }
             }
 
-            if (best_r_s < 41 && option < 2)
+            if (run_s < 41 && option < 2)
             {
-                int the_time = (int)Math.Round(best_r_s * 10 + best_r_ms / 100);
+                int the_time = (int)Math.Round(run_s * 10 + run_ms / 100);
 
                 if (p_d > 0 && dots[p_d - 1] == (int)Math.Floor(vehicle.Speed * 3.6f / 10))
                 {
@@ -474,7 +474,7 @@ public class speedtest : Script
 
         bool finished = false;
 
-        if (best_r_s >= 59)
+        if (run_s >= 59)
         {
             is_r = false;
             the_txt01 = "race abort ";
@@ -549,7 +549,7 @@ public class speedtest : Script
             {
                 zeiten[i] = zeiten[i - 1];
             }
-            zeiten[0] = float.Parse(best_r_s + "." + best_r_ms.ToString("000"), System.Globalization.CultureInfo.InvariantCulture);
+            zeiten[0] = float.Parse(run_s + "." + run_ms.ToString("000"), System.Globalization.CultureInfo.InvariantCulture);
 
             for (int i = 9; i > 0; i--)
             {
@@ -647,7 +647,7 @@ public class speedtest : Script
                 the_txt30 = "Reset: Press U";
             }
 
-            string the_output = best_r_s + "." + best_r_ms.ToString("000") + "\t" + Math.Round(tmp_v) + "\t" + Math.Floor(dist_r) + "\t" + g_max + "\t" + auto[0];
+            string the_output = run_s + "." + run_ms.ToString("000") + "\t" + Math.Round(tmp_v) + "\t" + Math.Floor(dist_r) + "\t" + g_max + "\t" + auto[0];
 
             Directory.CreateDirectory(Path.GetDirectoryName(string_path));
             using (StreamWriter writer = new StreamWriter(string_path, true))

@@ -29,8 +29,8 @@ public class speedtest : Script
 
     private DateTime txt_time;
     private double dist_r = 0;
-    private string last_run = "0.00 sec";
-    private float last_run_f = 1000;
+    private string best_run = "0.00 sec";
+    private float best_run_f = 1000;
 
     private float tmp_v = 0;
     private float tmp_g = 0;
@@ -157,7 +157,7 @@ public class speedtest : Script
                     tmp_v = 0;
                     tmp_g = 0;
                     the_txt01 = "stop car ...";
-                    the_txt05 = last_run;
+                    the_txt05 = best_run;
                     txt_time = DateTime.Now + TimeSpan.FromMilliseconds(1500);
                 }
                 else
@@ -174,7 +174,7 @@ public class speedtest : Script
                         ped = Game.Player.Character;
                         vehicle = Game.Player.Character.CurrentVehicle;
 
-                        the_txt05 = last_run;
+                        the_txt05 = best_run;
 
                         int i = 0;
                         while (i < dots.Length)
@@ -203,7 +203,7 @@ public class speedtest : Script
             tmp_v = 0;
             tmp_g = 0;
 
-            last_run = "0.00 sec";
+            best_run = "0.00 sec";
             the_txt02 = "0.00 sec";
             the_txt03 = "0 m";
             the_txt05 = "0.00 sec";
@@ -568,15 +568,15 @@ public class speedtest : Script
             the_txt61 = the_txt60;
             the_txt60 = g_max + " g";
 
-            last_run_f = 1000;
+            best_run_f = 1000;
             for (int i = 0; i < zeiten.Length; i++)
             {
                 if (zeiten[i] > 0)
                 {
-                    if (zeiten[i] < last_run_f)
+                    if (zeiten[i] < best_run_f)
                     {
-                        last_run_f = zeiten[i];
-                        last_run = zeiten[i] + " sec - " + auto[i];
+                        best_run_f = zeiten[i];
+                        best_run = zeiten[i] + " sec - " + auto[i];
                     }
                 }
             }
